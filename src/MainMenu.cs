@@ -82,6 +82,7 @@ public class MainMenu : MonoBehaviourPunCallbacks {
     public override void OnDisconnected(DisconnectCause cause) {
         base.OnDisconnected(cause);
         if (_activeMenu != ActiveMenu.Name) return;
+        connectionInfos.SetActive(true);
         connectionInfoTexts[0].SetActive(false);
         connectionInfoTexts[1].SetActive(false);
         connectionInfoTexts[2].SetActive(true);

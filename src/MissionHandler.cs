@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum MissionTypes {Delivery, Destruction}
+
 public class MissionHandler : MonoBehaviour
 {
     public List<Mission> availableMissions = new List<Mission>();

@@ -4,6 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 
+public interface ILivingEntity {bool IsDead(); void Hit(int damage); void Kill();}
+
 public class Player : MonoBehaviourPunCallbacks, ILivingEntity
 {
     private int _boost = 1;
@@ -117,7 +119,7 @@ public class Player : MonoBehaviourPunCallbacks, ILivingEntity
         {
             Cursor.visible = false;
             Cursor.lockState = CursorLockMode.Confined;
-            if (!_gameUi.activeInHierarchy)
+            if (!_gameUi.activeInHierarchy && mainCamera.gameObject.activeInHierarchy)
             {
                 _gameUi.SetActive(true);
             }

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public enum UpgradeType {Speed, Damage, Health}
+
 public class Upgrade : MonoBehaviour
 {
     public UpgradeType type;
