@@ -22,7 +22,7 @@ public static class Program
         using var discord = DiscordClient.Start();
         Scenes.Register();
         SceneManager.LoadScene(0);
-        Frames(1);
+        Frames(2);
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)
         {

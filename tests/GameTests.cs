@@ -50,6 +50,7 @@ public class GameTests
     {
         var player = Solo();
         player.transform.position = new Vector3(1, 2, 3);
+        player.transform.Rotate(new Vector3(0, 30, 0));
         player.Xp = 40;
         Press("Save");
         var data = JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
@@ -58,6 +59,7 @@ public class GameTests
         Photon.Pun.PhotonNetwork.LoadLevel(1);
         Frames(3);
         Assert.Equal(new Vector3(1, 2, 3).ToString(), Find<Player>().transform.position.ToString());
+        Assert.Equal(30, Find<Player>().transform.eulerAngles.y, 1);
         Assert.Contains("Game loaded from last save!", Notifications());
         Press("Delete save");
         Assert.False(File.Exists(SavePath));
@@ -143,6 +145,7 @@ public class GameTests
         Frames(1);
         Assert.True(player.leftGunCharge.activeSelf);
         Thread.Sleep(1000);
+        player.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 10);
         Input.SetButton("Fire1", false);
         Frames(2);
         var shot = Find<Projectile>();
@@ -150,7 +153,7 @@ public class GameTests
         Assert.InRange(shot.speed, 150, 165);
         Assert.InRange(shot.damage, 20 + 20 + 3, 20 + 26 + 3);
         Assert.Equal(3, body.mass);
-        Assert.Equal(shot.speed, body.velocity.z, 1);
+        Assert.Equal(shot.speed + 9.8f, body.velocity.z, 1);
         Assert.False(player.leftGunCharge.activeSelf);
         Frames(250);
         Assert.False(shot);
@@ -229,11 +232,13 @@ public class GameTests
         Assert.True(mission.hasStarted && !mission.startZone);
         Assert.Single(Named("DeliveryMissionObject(Clone)"), o => o.transform.parent == player.transform);
         Assert.Contains("The package has been installed on the ship!", Notifications());
+        player.transform.rotation = Quaternion.Euler(0, 90, 0);
         Fly(player, end);
         Assert.True(mission.hasFinished && !end && !Named("DeliveryMissionObject(Clone)").Any());
         Assert.Equal(200, player.Xp);
         Assert.Contains("The package has been delivered!", Notifications());
-        player.transform.position = new Vector3(0, 0, -5000);
+        Assert.Single(Named("MainMissionHandler(Clone)"));
+        player.transform.rotation = Quaternion.identity;
         Frames(2);
         Assert.Empty(Named("MainMissionHandler(Clone)"));
     }
@@ -247,12 +252,14 @@ public class GameTests
         player.transform.position = target.transform.position - new Vector3(0, 0, 200);
         var bar = handler.missionInfoBar;
         Assert.True(bar.gameObject.activeSelf);
-        foreach (var lifetime in new[] { 5f, 4.6f, 4.6f })
+        foreach (var (lifetime, hp) in new[] { (5f, 1000), (4.6f, 400), (4.6f, 0) })
         {
             var shot = Spawn("Projectile", target.transform.position).GetComponent<Projectile>();
             (shot.lifetime, shot.damage) = (lifetime, 600);
             Frames(2);
-            Assert.Equal(lifetime == 5 ? 1000 : bar.healthbar.gameObject.activeSelf ? 400 : 0, target.HP);
+            Assert.False(shot);
+            Assert.Equal(hp, target.HP);
+            Assert.Equal(hp > 0 ? hp / 1000f : 0.4f, bar.healthbar.size, 3);
         }
         Assert.Equal(4, Named("Greenlight(Clone)").Length);
         Assert.Equal(200, player.Xp);
@@ -265,11 +272,15 @@ public class GameTests
     public void ScanPlacesACircleTowardsTheZone()
     {
         var (player, _, mission) = Accept(MissionTypes.Delivery);
-        Press("Scan");
-        var circle = Named("Circle(Clone)").Single().transform.position;
-        var ship = player.transform.position;
-        Assert.Equal(10, Vector3.Distance(circle, ship), 3);
-        Assert.Equal(0, Vector3.Angle(circle - ship, mission.startZone.transform.position - ship), 1);
+        foreach (var zone in new[] { mission.startZone, mission.endZone })
+        {
+            Press("Scan");
+            var circle = Named("Circle(Clone)").Last().transform.position;
+            var ship = player.transform.position;
+            Assert.Equal(10, Vector3.Distance(circle, ship), 3);
+            Assert.Equal(0, Vector3.Angle(circle - ship, zone.transform.position - ship), 1);
+            Fly(player, zone);
+        }
     }
 
     [Fact]
@@ -277,23 +288,28 @@ public class GameTests
     {
         var player = Solo();
         Find<UpgradesUI>().Toggle();
-        var speed = Object.FindObjectsOfType<UpgradeUIElement>()[0];
+        var elements = Object.FindObjectsOfType<UpgradeUIElement>();
+        var speed = elements[0];
         Assert.Equal("800 EXP", speed.costText.text);
-        player.Xp = 700;
+        player.Xp = 799;
         speed.Plus();
-        Assert.Equal((0, 700), (speed.upgrade.activeStage, player.Xp));
-        player.Xp = 2200;
+        Assert.Equal((0, 799), (speed.upgrade.activeStage, player.Xp));
+        player.Xp = 800;
         speed.Plus();
-        Assert.Equal((1, 1400, 2000), (speed.upgrade.activeStage, player.Xp, player.acceleration));
+        Assert.Equal((1, 0, 2000), (speed.upgrade.activeStage, player.Xp, player.acceleration));
         Assert.Equal(new Color(1, 1, 1), speed.progressImgs[1].color);
         Assert.Equal(new Color(0.67f, 0.67f, 0.67f), speed.progressImgs[2].color);
-        Assert.Equal(("1300 EXP", new Color(1, 1, 1)), (speed.costText.text, speed.costText.color));
+        Assert.Equal(("1300 EXP", new Color(0.95f, 0.7f, 0.7f)), (speed.costText.text, speed.costText.color));
+        player.Xp = 1300;
         speed.Plus();
-        Assert.Equal((2, 100, 3000), (speed.upgrade.activeStage, player.Xp, player.acceleration));
+        Assert.Equal((2, 0, 3000), (speed.upgrade.activeStage, player.Xp, player.acceleration));
         Assert.False(speed.upgradeBtn.gameObject.activeSelf || speed.costText.gameObject.activeSelf);
         player.Xp = 5000;
         speed.Plus();
         Assert.Equal((2, 5000), (speed.upgrade.activeStage, player.Xp));
+        elements[1].Plus();
+        elements[2].Plus();
+        Assert.Equal((5, 150f), (player.damage, player.health));
     }
 
     [Fact]
@@ -307,6 +323,7 @@ public class GameTests
         Assert.True(notification.isVisible && notification.canvasGroup.alpha == 1);
         Frames(230);
         Assert.True(notification);
+        Assert.InRange(notification.progressBar.size, 0.95f, 1.01f);
         Frames(25);
         Assert.False(notification);
     }

@@ -40,7 +40,7 @@ public class MenuTests
         Assert.True(menu.multiplayer.activeInHierarchy && !menu.connectionInfos.activeSelf);
         menu.Back();
         Frames(1);
-        Assert.False(PhotonNetwork.IsConnected);
+        Assert.False(PhotonNetwork.IsConnected || menu.multiplayer.activeSelf);
         Assert.True(menu.connectionInfoTexts[2].activeInHierarchy && menu.nameChooser.activeSelf);
     }
 
@@ -79,6 +79,8 @@ public class MenuTests
         Frames(2);
         Assert.Equal("Bob", Find<Player>().PlayerName);
         Assert.False(PhotonNetwork.OfflineMode);
+        Press("Save");
+        Assert.Equal("Bob", GameSaver.Load().playerName);
     }
 
     [Theory]
@@ -137,6 +139,8 @@ public class MenuTests
             Until(() => client.LastActivity.Contains("Singleplayer mode"));
         });
         Assert.Contains("\"state\":\"Playing\"", client.LastActivity);
+        Assert.Contains("\"large_image\":\"blast-icon\"", client.LastActivity);
+        Assert.Contains(",10]", client.LastActivity);
         Assert.Contains("Discord: connected to " + Environment.UserName + "#", log);
         Assert.Contains("Discord: shutdown", log);
     }

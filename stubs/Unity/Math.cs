@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => Of(a.Num + b.Num);
         public static Vector3 operator -(Vector3 a, Vector3 b) => Of(a.Num - b.Num);
-        public static Vector3 operator -(Vector3 a) => Of(-a.Num);
         public static Vector3 operator *(Vector3 a, float d) => Of(a.Num * d);
         public static Vector3 operator *(float d, Vector3 a) => Of(a.Num * d);
         public static Vector3 operator /(Vector3 a, float d) => Of(a.Num / d);
@@ -62,8 +61,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
         }
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", x, y);
     }
 
     public struct Quaternion
@@ -127,8 +124,6 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:0.00}, {1:0.00}, {2:0.00}, {3:0.00})", r, g, b, a);
     }
 
     public struct Ray
