@@ -37,7 +37,7 @@ public class AsteroidFieldGenerator : MonoBehaviourPunCallbacks {
         var newAsteroidPos = fieldCenter;
 
         while (Vector3.Distance(newAsteroidPos, fieldCenter) < _noAsteroidRadius || Vector3.Distance(newAsteroidPos, fieldCenter) > _radius) {
-            newAsteroidPos = playerLookPos + Random.insideUnitSphere * (_radius / 2.5f);
+            newAsteroidPos = playerLookPos + Random.insideUnitSphere * (_radius / 2);
         }
 
         other.transform.position = newAsteroidPos;

@@ -38,7 +38,7 @@ public class MouseCamera : MonoBehaviourPunCallbacks
     {
         if (!_activeCamera || !activeMovement)
         {
-            if (_crosshair.enabled)
+            if (_activeCamera && _crosshair.enabled)
             {
                 _crosshair.enabled = false;
             }

@@ -313,8 +313,7 @@ public class Player : MonoBehaviourPunCallbacks, ILivingEntity
     public void Kill()
     {
         Destroy(gameObject);
-        System.Threading.Thread.Sleep(1000);
-        GameManager.Respawn();
+        GameManager.Invoke(nameof(GameManagerScript.Respawn), 1);
     }
 
     private void ManageShoot(string fireButton, GameObject gun, GameObject gunCharge, Stopwatch stopwatch)

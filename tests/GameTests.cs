@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -120,6 +122,9 @@ public class GameTests
         Assert.True(crosshair.GetComponent<Image>().enabled);
         Assert.Equal(Screen.width / 2f, aim.x, 0);
         Assert.InRange(aim.y, Screen.height / 2f, Screen.height);
+        Spawn("Player", new Vector3(0, 0, -300)); // another player's ship: its PhotonView is not ours
+        Frames(2);
+        Assert.True(crosshair.GetComponent<Image>().enabled);
     }
 
     [Fact]
@@ -176,6 +181,8 @@ public class GameTests
         Spawn("Asteroid 1", player.transform.position + new Vector3(0, 20, 0)).GetComponent<Rigidbody>().velocity = new Vector3(0, -1000, 0);
         Frames(2);
         Assert.False(player);
+        Assert.Null(Find<Player>());
+        Frames(50);
         Assert.Equal(100, Find<Player>().health);
     }
 
@@ -340,6 +347,15 @@ public class GameTests
         Frames(1);
         var position = asteroids[0].transform.position - player.transform.position;
         Assert.InRange(position.magnitude, 500, 1000);
+        Assert.True(position.z > 0);
+        var field = Find<AsteroidFieldGenerator>();
+        field.asteroidFieldCollider.radius = 6000; // a wider field, set up as the game starts one
+        typeof(AsteroidFieldGenerator).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(field, null);
+        asteroids[1].transform.position = new Vector3(0, 0, -10000);
+        using (new Timer(_ => Environment.FailFast("An asteroid that left a wide field was never placed again"), null, 5000, Timeout.Infinite))
+            Frames(1);
+        position = asteroids[1].transform.position - player.transform.position;
+        Assert.InRange(position.magnitude, 5500, 6000);
         Assert.True(position.z > 0);
     }
 

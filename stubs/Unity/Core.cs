@@ -133,6 +133,9 @@ namespace UnityEngine
             if (!float.IsNaN(wake)) timers.Add((null, wake, Run));
         }
 
+        public void Invoke(string methodName, float time) =>
+            timers.Add((methodName, Time.time + time, () => { PlayerLoop.Send(this, methodName); return float.NaN; }));
+
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             float Run()
