@@ -30,7 +30,7 @@ public class MissionHandler : MonoBehaviour
             int type = random.Next(System.Enum.GetNames(typeof(MissionTypes)).Length);
             availableMissions.Add(CreateMission((MissionTypes)type, availableMissions.Count, 200 * random.Next(3)));
         }
-        missionUi.Update2();
+        missionUi.UpdateUI();
     }
 
     public Mission CreateMission(MissionTypes missionType, int id, int xp )
@@ -64,7 +64,7 @@ public class MissionHandler : MonoBehaviour
         availableMissions.Remove(mission);
         activeMission.IsActive = true;
         activeMission.Create();
-        missionUi.Update2();
+        missionUi.UpdateUI();
         missionUi.Hide();
         var playerScript = player.GetComponent<Player>();
         playerScript.paused = false;

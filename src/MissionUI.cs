@@ -17,7 +17,7 @@ public class MissionUI : MonoBehaviour
         }
         isVisible = true;
         missionUiObject.SetActive(true);
-        Update2();
+        UpdateUI();
     }
 
     public void Hide()
@@ -26,7 +26,7 @@ public class MissionUI : MonoBehaviour
         missionUiObject.SetActive(false);
     }
 
-    public void Update2()
+    public void UpdateUI()
     {
         if(!isVisible)
             return;

@@ -23,7 +23,7 @@ public class UpgradesUI : MonoBehaviour
         {
             isVisible = true;
             upgradeUiObject.SetActive(true);
-            UpdadeUI();
+            UpdateUI();
         }
         else
         {
@@ -40,7 +40,7 @@ public class UpgradesUI : MonoBehaviour
         }
     }
 
-    public void UpdadeUI()
+    public void UpdateUI()
     {
         foreach (var uiElement in upgradeUIElements)
         {
