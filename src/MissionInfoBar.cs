@@ -50,7 +50,7 @@ public class MissionInfoBar : MonoBehaviour
         }
 
         if (destructionTriggerObj.HP > 0) {
-            healthbar.size = ((float)destructionTriggerObj.HP) / 1000f;
+            healthbar.size = destructionTriggerObj.HP / 1000f;
         }
 
         if (destructionTriggerObj.HP > 0 || !healthbar.gameObject.activeInHierarchy) return;

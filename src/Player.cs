@@ -167,7 +167,7 @@ public class Player : MonoBehaviourPunCallbacks, ILivingEntity
             ManageShoot("Fire2", rightGun, rightGunCharge, _fire2Stopwatch);
         }
 
-        Thruster.pitch = 0.5f + (float)(GetLocalVelocity().magnitude / 280);
+        Thruster.pitch = 0.5f + GetLocalVelocity().magnitude / 280;
     }
 
     void FixedUpdate()
@@ -254,11 +254,11 @@ public class Player : MonoBehaviourPunCallbacks, ILivingEntity
         {
             angle = Mathf.Sign(dir) * (360f -
                                        Vector3.Angle(new Vector3(forward.x, 0f, forward.z), Vector3.forward) *
-                                       -(float) Mathf.Sign(dir));
+                                       -Mathf.Sign(dir));
         }
         else
         {
-            angle = Vector3.Angle(new Vector3(forward.x, 0f, forward.z), Vector3.forward) * -(float) Mathf.Sign(dir);
+            angle = Vector3.Angle(new Vector3(forward.x, 0f, forward.z), Vector3.forward) * -Mathf.Sign(dir);
         }
 
         _compassImage.transform.position =
@@ -350,9 +350,7 @@ public class Player : MonoBehaviourPunCallbacks, ILivingEntity
 
         script.speed += (int) (script.speed * chargeFactor);
         script.damage += (int) (script.damage * (chargeFactor * 2)) + damage;
-        float mass = rig.mass;
-        mass += (int)(mass * (chargeFactor * 4));
-        rig.mass = mass;
+        rig.mass += (int)(rig.mass * (chargeFactor * 4));
 
         script.AddVelocity(_rb.velocity);
         return bulletInst;
